@@ -28,14 +28,11 @@ namespace Applent_HID
         /// </summary>
         public static StandInAT826 Meter(ushort vid, ushort pid)
         {
-            lock (meters)
-            {
-                string key = string.Format("{0:X4}:{1:X4}", vid, pid);
-                StandInAT826 meter;
-                if (!meters.TryGetValue(key, out meter))
-                    meters[key] = meter = new StandInAT826();
-                return meter;
-            }
+            string key = string.Format("{0:X4}:{1:X4}", vid, pid);
+            StandInAT826 meter;
+            if (!meters.TryGetValue(key, out meter))
+                meters[key] = meter = new StandInAT826();
+            return meter;
         }
 
         /// <summary>
@@ -60,32 +57,29 @@ namespace Applent_HID
         /// </summary>
         internal string Receive(string line)
         {
-            lock (this)
+            Received.Add(line);
+            string command = line.Trim();
+            if (command.Equals("rst", StringComparison.OrdinalIgnoreCase))
             {
-                Received.Add(line);
-                string command = line.Trim();
-                if (command.Equals("rst", StringComparison.OrdinalIgnoreCase))
-                {
-                    values.Clear();
-                    return "";
-                }
-                if (command.Equals("idn?", StringComparison.OrdinalIgnoreCase))
-                    return "Applent,AT826,stand-in meter,no hardware";
-                if (command.Equals("fetc?", StringComparison.OrdinalIgnoreCase))
-                    return Fetch();
-                if (command.EndsWith("?"))
-                {
-                    string header = command.Substring(0, command.Length - 1);
-                    if (header.EndsWith(":fact", StringComparison.OrdinalIgnoreCase))
-                        header = header.Substring(0, header.Length - ":fact".Length);
-                    string value;
-                    return values.TryGetValue(header, out value) ? value : "";
-                }
-                int space = command.IndexOf(' ');
-                if (space > 0)
-                    values[command.Substring(0, space)] = command.Substring(space + 1).Trim();
+                values.Clear();
                 return "";
             }
+            if (command.Equals("idn?", StringComparison.OrdinalIgnoreCase))
+                return "Applent,AT826,stand-in meter,no hardware";
+            if (command.Equals("fetc?", StringComparison.OrdinalIgnoreCase))
+                return Fetch();
+            if (command.EndsWith("?"))
+            {
+                string header = command.Substring(0, command.Length - 1);
+                if (header.EndsWith(":fact", StringComparison.OrdinalIgnoreCase))
+                    header = header.Substring(0, header.Length - ":fact".Length);
+                string value;
+                return values.TryGetValue(header, out value) ? value : "";
+            }
+            int space = command.IndexOf(' ');
+            if (space > 0)
+                values[command.Substring(0, space)] = command.Substring(space + 1).Trim();
+            return "";
         }
 
         /// <summary>
