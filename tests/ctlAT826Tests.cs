@@ -49,11 +49,6 @@ public class ctlAT826Tests : IDisposable
         at826.Dispose();
     }
 
-    private string LastReceived()
-    {
-        return meter.Received.Last();
-    }
-
     [Fact]
     public void OpenDeviceFindsOnlyThePluggedMeter()
     {
@@ -106,20 +101,14 @@ public class ctlAT826Tests : IDisposable
     public void CommandsWithoutQuerySendTheirLine()
     {
         Assert.True(at826.OpenDevice());
-        var sent = new List<string>();
+        int before = meter.Received.Count;
         at826.SetDispLine("MEAS");
-        sent.Add(LastReceived());
         at826.CorrOpen();
-        sent.Add(LastReceived());
         at826.CorrShort();
-        sent.Add(LastReceived());
         at826.SetSystKeyl("NFS");
-        sent.Add(LastReceived());
         at826.SetSystHold("OFF");
-        sent.Add(LastReceived());
         at826.RST();
-        sent.Add(LastReceived());
-        Assert.Equal(new[] { "disp:line MEAS", "corr:open", "corr:short", "syst:keyl NFS", "syst:hold OFF", "rst" }, sent);
+        Assert.Equal(new[] { "disp:line MEAS", "corr:open", "corr:short", "syst:keyl NFS", "syst:hold OFF", "rst" }, meter.Received.Skip(before));
     }
 
     [Fact]
