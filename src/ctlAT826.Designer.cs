@@ -16,6 +16,10 @@ namespace ctlAT826Communication
             {
                 components.Dispose();
             }
+            if (disposing)
+            {
+                myApplentHID.CloseApplentHID();
+            }
             base.Dispose(disposing);
         }
 

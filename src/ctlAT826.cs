@@ -377,13 +377,13 @@ namespace ctlAT826Communication
                             }
                         }
                 }
-                // Base processing runs after the state handling, so every message still reaches
-                // the default window procedure.
-                base.WndProc(ref m);
             }
             catch (Exception)
             {
             }
+            // Base processing runs after the state handling and outside its try, so every message
+            // still reaches the default window procedure.
+            base.WndProc(ref m);
         }
         #endregion
 
