@@ -18,7 +18,7 @@ namespace ctlAT826Communication
             }
             if (disposing)
             {
-                myApplentHID.CloseApplentHID();
+                CloseDevice();
             }
             base.Dispose(disposing);
         }
